@@ -122,7 +122,7 @@ namespace NationalInstruments.TestStand.WorkspaceDocumentation
 			WriteReportToFile(destinationPath, report);
 
 			//Write the icons to files
-			if (mDocumentType == DocumentType.HTML)
+			if (mDocumentType == DocumentType.Html)
 			{
 				mImageHelper.WriteIconsToFiles(Path.Combine(Path.GetDirectoryName(destinationPath), "images"));
 			}
@@ -150,7 +150,7 @@ namespace NationalInstruments.TestStand.WorkspaceDocumentation
 
 			switch(mDocumentType)
 			{
-				case DocumentType.HTML:
+				case DocumentType.Html:
 					launchBaseFileName = "basehtml";
 					break;
 				default:
@@ -769,7 +769,7 @@ namespace NationalInstruments.TestStand.WorkspaceDocumentation
 		/// <returns>The value of the string, with escape characters.</returns>
 		private string EscapeCharactersForReportFormat(string text, bool nbsp)
 		{
-			if (mDocumentType != DocumentType.Text && mDocumentType == DocumentType.HTML)
+			if (mDocumentType != DocumentType.Text && mDocumentType == DocumentType.Html)
 			{
 				StringBuilder escapedString;
 				if (!String.IsNullOrEmpty(text))
