@@ -270,7 +270,7 @@ namespace NationalInstruments.TestStand.WorkspaceDocumentation
 				workspaceLocation += "\\" + parent.DisplayName;
 
 			//Check for all the tsinsert tags. For each tsinsert tag, find the corresponding template and write it, then remove the tsinsert tag.
-			insertTags = template.mTSTags["tsinsert"];
+			template.mTSTags.TryGetValue("tsinsert", out insertTags);
 			if (insertTags != null)
 			{
 				foreach (TSTag insertTag in insertTags)

@@ -30,7 +30,7 @@ namespace NationalInstruments.TestStand.WorkspaceDocumentation
 		public string AddInternalIcon(string name)
 		{
 			// Casing of extension doesn't matter.
-			string key = Path.ChangeExtension(Path.GetFileName(name), ".png");
+			string key = Path.ChangeExtension(Path.GetFileName(name.Replace('\\', '/')), ".png");
 			if (!mImages.ContainsKey(key))
 			{
 				// internal system tsimages are in the form of Icons (ico)
@@ -82,7 +82,7 @@ namespace NationalInstruments.TestStand.WorkspaceDocumentation
 
 			foreach (string key in mImages.Keys)
 			{
-				string destination = path + @"\" + key;
+				string destination = Path.Combine(path, key);
 
 				//Get Image from images list and save it to an Icons folder inside the location indicated by the user
 				((Bitmap)mImages[key]).Save(destination, ImageFormat.Png);
