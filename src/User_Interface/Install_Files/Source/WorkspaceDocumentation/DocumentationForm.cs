@@ -340,8 +340,8 @@ namespace NationalInstruments.TestStand.WorkspaceDocumentation
 
 			// load file types for the report generation
 			// report templates are in the Templates subdirectory of the tool folder.
-			string templatesFolder = Path.Combine(mEngine.GetTestStandPath(TestStandPaths.Components), @"Tools\WorkspaceDocumentation\Templates");
-			string localTemplatesFolder = Path.Combine(mEngine.GetTestStandPath(TestStandPaths.ApplicationData), @"Tools\WorkspaceDocumentation\Templates");
+			string templatesFolder = Path.Combine(mEngine.GetTestStandPath(TestStandPaths.Components), "Tools", "WorkspaceDocumentation", "Templates");
+			string localTemplatesFolder = Path.Combine(mEngine.GetTestStandPath(TestStandPaths.ApplicationData), "Tools", "WorkspaceDocumentation", "Templates");
 			List<KeyValuePair<DocumentType, FileInfo[]>> reportTemplates = new List<KeyValuePair<DocumentType, FileInfo[]>>();
 			//Get Report files from the components folder
 			if (Directory.Exists(templatesFolder))
