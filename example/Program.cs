@@ -1,6 +1,5 @@
 using System;
 using NationalInstruments.TestStand.Interop.API;
-using NationalInstruments.TestStand.WorkspaceDocumentation;
 
 namespace NationalInstruments.TestStand.WorkspaceDocumentation.Example
 {
