@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using NationalInstruments.TestStand.Interop.API;
 using Xunit;
 
 namespace NationalInstruments.TestStand.WorkspaceDocumentation.Tests
@@ -31,6 +32,11 @@ namespace NationalInstruments.TestStand.WorkspaceDocumentation.Tests
 			DocumentationForm form = new DocumentationForm(NewEngine(true));
 			Assert.Equal(new object[] { "HTML Report", "Text Report", "Mine" }, Get<ComboBox>(form, "mFileFormat").Items.Cast<object>());
 			Assert.Equal(DocumentType.Text, Get<List<DocumentType>>(form, "mTemplateTypeList")[2]);
+			// the user's template saved as the format, then removed: the dialog opens on the first format
+			Engine engine = NewEngine(true);
+			((IEngine)engine).GetEngineConfigFile(PropertyObjectFileTypes.UserOptions).Data.SetValNumber("WorkspaceDocumentation.FileFormatIndex", (int)PropertyOptions.PropOption_InsertIfMissing, 2);
+			File.Delete(Path.Combine(userTemplates, "Mine.txt"));
+			Assert.Equal(0, Get<ComboBox>(new DocumentationForm(engine), "mFileFormat").SelectedIndex);
 		}
 
 		[Fact]

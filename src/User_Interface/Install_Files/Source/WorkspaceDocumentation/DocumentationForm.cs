@@ -385,7 +385,7 @@ namespace NationalInstruments.TestStand.WorkspaceDocumentation
 		{
 			PropertyObject options = ((IEngine)mEngine).GetEngineConfigFile(PropertyObjectFileTypes.UserOptions).Data;
 
-			if (options.Exists("WorkspaceDocumentation.FileFormatIndex", 0))
+			if (options.Exists("WorkspaceDocumentation.FileFormatIndex", 0) && (int)options.GetValNumber("WorkspaceDocumentation.FileFormatIndex", 0) < mFileFormat.Items.Count)
 				mFileFormat.SelectedIndex = (int)options.GetValNumber("WorkspaceDocumentation.FileFormatIndex", 0);
 			if (options.Exists("WorkspaceDocumentation.Destination", 0))
 				mDestinationPath.Text = options.GetValString("WorkspaceDocumentation.Destination", 0);
