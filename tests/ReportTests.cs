@@ -96,6 +96,7 @@ namespace NationalInstruments.TestStand.WorkspaceDocumentation.Tests
 				"<tstemplate name=\"WorkspaceObjType_OtherFile\">\nO(ReportValue_Name)\n</tstemplate>\n" +
 				"<tstemplate name=\"Footer\">\n.\n</tstemplate>");
 			Assert.Equal("W[P(Station.tsp)[F[S(Main.seq)S(Missing.seq)]|O(notes.txt)O(WorkspaceDocumentation.dll)]].", report);
+			Assert.Equal("A.\r\n", CreateReport(DocumentType.Text, "A<tsinsert name=\"Footer\">", "<tstemplate name=\"Footer\">.<br></tstemplate>"));
 		}
 
 		[Fact]

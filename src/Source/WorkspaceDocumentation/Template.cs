@@ -20,7 +20,7 @@ namespace NationalInstruments.TestStand.WorkspaceDocumentation
 		public Template (string raw,DocumentType docType)
 		{
 			//find 'tstemplate'
-            Regex mRegExTSTemplateName = new Regex(@"<tstemplate.*>");
+            Regex mRegExTSTemplateName = new Regex(@"<tstemplate.*?>");
 			string startTag = mRegExTSTemplateName.Match(raw).ToString();
 			//find '/tstemplate'
 			Regex mRegExTSTemplateEnd = new Regex(@"<\s*/\s*tstemplate\s*>");
