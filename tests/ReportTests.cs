@@ -111,6 +111,7 @@ namespace NationalInstruments.TestStand.WorkspaceDocumentation.Tests
 		{
 			Assert.Equal("\t\ta\r\n   b\r\n\tc\r\n\t\td\r\n\te\r\n  f\r\n  g\r\nh", CreateReport(DocumentType.Text,
 				"<tstab count=2>a<br><tsspace count=3>b<br><ul>c<br><ul>d<br></ul>e<br></ul><tsspace count=2 type=\"relative\">f<br>g<br></tsspace>h", ""));
+			Assert.Equal("a", CreateReport(DocumentType.Text, "<head><link rel=\"stylesheet\" href=\"report.css\"></head>a", ""));
 		}
 
 		[Fact]

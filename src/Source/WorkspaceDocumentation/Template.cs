@@ -130,7 +130,7 @@ namespace NationalInstruments.TestStand.WorkspaceDocumentation
             taggedText = removeRE2.Replace(taggedText, "");
 
             //blockquote BECOMES tab,blockquote,ul,ol,li,dt,dd
-            Regex tabRE = new Regex(@"<\s*(blockquote|ul|ol|li|dt|dd)\s*.*?>", RegexOptions.IgnoreCase);
+            Regex tabRE = new Regex(@"<\s*(blockquote|ul|ol|li|dt|dd)\b\s*.*?>", RegexOptions.IgnoreCase);
             taggedText = tabRE.Replace(taggedText, "<tstab count=1 type=\"relative\">");
 
             //closing blockquote,ul,ol,li,dt,dd become the closing tab
