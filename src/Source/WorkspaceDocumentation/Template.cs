@@ -19,6 +19,7 @@ namespace NationalInstruments.TestStand.WorkspaceDocumentation
 
 		public Template (string raw,DocumentType docType)
 		{
+			mDocumentType = docType;
 			//find 'tstemplate'
             Regex mRegExTSTemplateName = new Regex(@"<tstemplate.*?>");
 			string startTag = mRegExTSTemplateName.Match(raw).ToString();
