@@ -21,10 +21,10 @@ namespace NationalInstruments.TestStand.WorkspaceDocumentation
 		{
 			mDocumentType = docType;
 			//find 'tstemplate'
-            Regex mRegExTSTemplateName = new Regex(@"<tstemplate.*?>");
-			string startTag = mRegExTSTemplateName.Match(raw).ToString();
+            Regex startTagRegEx = new Regex(@"<tstemplate.*?>");
+			string startTag = startTagRegEx.Match(raw).ToString();
 			//find '/tstemplate'
-			Regex mRegExTSTemplateEnd = new Regex(@"<\s*/\s*tstemplate\s*>");
+			Regex endTagRegEx = new Regex(@"<\s*/\s*tstemplate\s*>");
 
 			XmlDocument xmlDom = new XmlDocument();
 			//using xml we can easily parse text from a the tstemplate tag
@@ -33,8 +33,8 @@ namespace NationalInstruments.TestStand.WorkspaceDocumentation
 
 
             //NOW remove start/end tags
-            raw = mRegExTSTemplateName.Replace(raw, "");
-            raw = mRegExTSTemplateEnd.Replace(raw, "");
+            raw = startTagRegEx.Replace(raw, "");
+            raw = endTagRegEx.Replace(raw, "");
 
             mText = new StringBuilder(raw);
             if (docType == DocumentType.Text)
@@ -47,32 +47,32 @@ namespace NationalInstruments.TestStand.WorkspaceDocumentation
             GetTags(mText);
         }
 
-        public Template (string n, string t, DocumentType reportType)
+        public Template (string name, string text, DocumentType reportType)
 		{
-			mName = n;
-			mText = new StringBuilder(t);
+			mName = name;
+			mText = new StringBuilder(text);
             mDocumentType = reportType;
 
 			//get tags
 			mTSTags = new Dictionary<string, List<TSTag>>();
             GetTags(mText);
         }
-		public Template (char[] n, char[] t,DocumentType reportType)
+		public Template (char[] name, char[] text,DocumentType reportType)
 		{
-			mName = new string(n);
-			mText = new StringBuilder(new string(t));
+			mName = new string(name);
+			mText = new StringBuilder(new string(text));
             mDocumentType = reportType;
             //get tags
             mTSTags = new Dictionary<string, List<TSTag>>();
 			GetTags(mText);
 		}
 
-		private void GetTags(StringBuilder strSB)
+		private void GetTags(StringBuilder text)
 		{
 			//get all TS tags
-            Regex TagRegEx = new Regex(@"<\s*ts\w*(\s+\w*=(""[^""]*""|\d*))*\s*(?<end>/)?\s*>");
+            Regex tagRegEx = new Regex(@"<\s*ts\w*(\s+\w*=(""[^""]*""|\d*))*\s*(?<end>/)?\s*>");
 
-			foreach (Match m in TagRegEx.Matches (strSB.ToString()))
+			foreach (Match m in tagRegEx.Matches (text.ToString()))
 			{
 				TSTag tag = new TSTag(m.ToString());
 
@@ -115,8 +115,8 @@ namespace NationalInstruments.TestStand.WorkspaceDocumentation
                 taggedText = taggedText.Replace(m.Value, m.Groups["tag"].Value);
             }
             //convert <BR>(ignore attributes) to newline(all flavors)
-            Regex paraRE = new Regex(@"<\s*br\s*.*?>", RegexOptions.IgnoreCase);
-            taggedText = paraRE.Replace(taggedText, "\r\n");
+            Regex breakRE = new Regex(@"<\s*br\s*.*?>", RegexOptions.IgnoreCase);
+            taggedText = breakRE.Replace(taggedText, "\r\n");
 
             Regex horRE = new Regex(@"<\s*hr\s*.*?>", RegexOptions.IgnoreCase);
             taggedText = horRE.Replace(taggedText, "--------------------------------------------------------------------------------\n");

@@ -7,13 +7,13 @@ namespace NationalInstruments.TestStand.WorkspaceDocumentation
 	public class TemplateDictionary : Dictionary<string,Template>
 	{
 
-        public void AddRaw(string rawStr, DocumentType reportTypeDT)
+        public void AddRaw(string raw, DocumentType documentType)
         {
             Regex findTemplate = new Regex(@"<tstemplate.*?/tstemplate[/s]*>", RegexOptions.Singleline);
-            foreach (Match m in findTemplate.Matches(rawStr))
+            foreach (Match m in findTemplate.Matches(raw))
             {
-                Template tmpt = new Template(m.ToString(), reportTypeDT);
-                this.Add(tmpt.mName, tmpt);
+                Template template = new Template(m.ToString(), documentType);
+                this.Add(template.mName, template);
             }
         }
 	}
