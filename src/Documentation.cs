@@ -85,7 +85,7 @@ namespace NationalInstruments.TestStand.WorkspaceDocumentation
 			bool includeFileModificationTimes,
 			bool includeDateTime)
 		{
-			StringBuilder report = new StringBuilder();
+			StringBuilder report;
 			
 			//Count the number of workspace-able files which use icons
 			mNumberOfWorkspaceFiles = 1;	//Account for the root object
@@ -141,8 +141,8 @@ namespace NationalInstruments.TestStand.WorkspaceDocumentation
 		{
 			//The raw data
 			string data;  
-			string baseDirectoryPath;
-			string launchBaseFileName;
+			string baseFilePath;
+			string baseFileName;
 
 			//Find the base directory of this template collection
 			string templateDirectoryPath = Path.GetDirectoryName(mTemplateFilePath);
@@ -151,17 +151,17 @@ namespace NationalInstruments.TestStand.WorkspaceDocumentation
 			switch(mDocumentType)
 			{
 				case DocumentType.Html:
-					launchBaseFileName = "basehtml";
+					baseFileName = "basehtml";
 					break;
 				default:
-					launchBaseFileName = "basetxt";
+					baseFileName = "basetxt";
                     break;
 			}
 
-			baseDirectoryPath = Path.Combine(templatesPath, launchBaseFileName);
+			baseFilePath = Path.Combine(templatesPath, baseFileName);
 
 			//Add the root template file
-			StreamReader stream = new StreamReader(baseDirectoryPath);
+			StreamReader stream = new StreamReader(baseFilePath);
 			data = stream.ReadToEnd();
 			stream.Close();
 
@@ -232,7 +232,7 @@ namespace NationalInstruments.TestStand.WorkspaceDocumentation
 		/// <returns>The report with all <tsinsert> tags expanded.</returns>
 		private StringBuilder ProcessInsertTags(Template template, WorkspaceObject parent, bool isFirstElement, bool isLastElement, string workspaceLocation, int workspaceDepth)
 		{
-			StringBuilder report = null;
+			StringBuilder report;
 
 			//Necessary to keep the form from hanging
 			Application.DoEvents();
@@ -290,10 +290,10 @@ namespace NationalInstruments.TestStand.WorkspaceDocumentation
 							workspaceObjects = objectTypesDictionary["*"];
 							for (int currentObject = 0; currentObject < workspaceObjects.Count; ++currentObject)
 							{
-								string tempWorkspaceObjectType = workspaceObjects[currentObject].ObjectType.ToString();
-								if (mTemplateDictionary.ContainsKey(tempWorkspaceObjectType))
+								string objectTypeName = workspaceObjects[currentObject].ObjectType.ToString();
+								if (mTemplateDictionary.ContainsKey(objectTypeName))
 								{
-									newReport.Append(ProcessInsertTags(mTemplateDictionary[tempWorkspaceObjectType], // Object template
+									newReport.Append(ProcessInsertTags(mTemplateDictionary[objectTypeName], // Object template
 										workspaceObjects[currentObject],	// Object
 										currentObject == 0,					// Is First Element
 										currentObject + 1 == workspaceObjects.Count, // Is Last Element
@@ -459,7 +459,7 @@ namespace NationalInstruments.TestStand.WorkspaceDocumentation
 					FileInformation fileInformation = mEngine.GetFileInformation(absolutePath);
 
 					// Get version of file
-					if ((mIncludeFileVersions))
+					if (mIncludeFileVersions)
 					{
 						try
 						{
@@ -473,7 +473,7 @@ namespace NationalInstruments.TestStand.WorkspaceDocumentation
 					}
 
 					// Get format version of file
-					if ((mIncludeFileFormats))
+					if (mIncludeFileFormats)
 					{
 						try
 						{
@@ -498,11 +498,11 @@ namespace NationalInstruments.TestStand.WorkspaceDocumentation
 				report.Replace("ReportValue_FileModifiedTime", EscapeCharactersForReportFormat(lastModifiedTime, true));
 
 				// Version of file
-				if ((mIncludeFileVersions))
+				if (mIncludeFileVersions)
 					report.Replace("ReportValue_FileVersion", versionString);
 
 				// Format version of file
-				if ((mIncludeFileFormats))
+				if (mIncludeFileFormats)
 					report.Replace("ReportValue_FileFormatVersion", formatString);
 
 				report.Replace("ReportValue_Exists", fileExists.ToString());
@@ -604,7 +604,7 @@ namespace NationalInstruments.TestStand.WorkspaceDocumentation
 					else
 						spacesPerTabStop = 1;
 
-					tabData = new StringBuilder().ToString();
+					tabData = "";
 					for (spacesPrinted = 0; spacesPrinted < spacesPerTabStop; spacesPrinted++)
 					{
 						tabData += "\t";
@@ -675,7 +675,7 @@ namespace NationalInstruments.TestStand.WorkspaceDocumentation
 					else
 						spacesPerSpaceStop = 1;
 
-					spaceData = new StringBuilder().ToString();
+					spaceData = "";
 					for (spacesPrinted = 0; spacesPrinted < spacesPerSpaceStop; spacesPrinted++)
 					{
 						spaceData += " ";
@@ -769,7 +769,7 @@ namespace NationalInstruments.TestStand.WorkspaceDocumentation
 		/// <returns>The value of the string, with escape characters.</returns>
 		private string EscapeCharactersForReportFormat(string text, bool nbsp)
 		{
-			if (mDocumentType != DocumentType.Text && mDocumentType == DocumentType.Html)
+			if (mDocumentType == DocumentType.Html)
 			{
 				StringBuilder escapedString;
 				if (!String.IsNullOrEmpty(text))
