@@ -55,8 +55,8 @@ namespace NationalInstruments.TestStand.WorkspaceDocumentation
 		public DocumentationForm(Engine engine)
 		{
 			mEngine = engine;
-			mTemplateFilePathList = new List<string>(); ;
-			mTemplateTypeList = new List<DocumentType>(); ;
+			mTemplateFilePathList = new List<string>();
+			mTemplateTypeList = new List<DocumentType>();
 
 			Icon = TSImages.GetTestStandIcon(engine);
 
@@ -383,7 +383,7 @@ namespace NationalInstruments.TestStand.WorkspaceDocumentation
 
 		private void LoadPreferences()
 		{
-			PropertyObject options = ((IEngine)mEngine).GetEngineConfigFile(PropertyObjectFileTypes.UserOptions).Data;
+			PropertyObject options = mEngine.GetEngineConfigFile(PropertyObjectFileTypes.UserOptions).Data;
 
 			if (options.Exists("WorkspaceDocumentation.FileFormatIndex", 0) && (int)options.GetValNumber("WorkspaceDocumentation.FileFormatIndex", 0) < mFileFormat.Items.Count)
 				mFileFormat.SelectedIndex = (int)options.GetValNumber("WorkspaceDocumentation.FileFormatIndex", 0);
@@ -405,7 +405,7 @@ namespace NationalInstruments.TestStand.WorkspaceDocumentation
 
 		private void SavePreferences()
 		{
-			PropertyObjectFile options = ((IEngine)mEngine).GetEngineConfigFile(PropertyObjectFileTypes.UserOptions);
+			PropertyObjectFile options = mEngine.GetEngineConfigFile(PropertyObjectFileTypes.UserOptions);
 			PropertyObject optionsData = options.Data;
 
 			optionsData.SetValNumber("WorkspaceDocumentation.FileFormatIndex", (int)PropertyOptions.PropOption_InsertIfMissing, mFileFormat.SelectedIndex);
@@ -433,8 +433,8 @@ namespace NationalInstruments.TestStand.WorkspaceDocumentation
 				mDestinationDialog.DefaultExt = "txt";
 				mDestinationDialog.Filter = "Text files (*.txt)|*.txt|All files (*.*)|*.*";
 			}
-			if (((IEngine)mEngine).CurrentWorkspaceFile != null)
-				mDestinationDialog.FileName = Path.GetFileNameWithoutExtension(((IEngine)mEngine).CurrentWorkspaceFile.AsPropertyObjectFile().Path) + " " 
+			if (mEngine.CurrentWorkspaceFile != null)
+				mDestinationDialog.FileName = Path.GetFileNameWithoutExtension(mEngine.CurrentWorkspaceFile.AsPropertyObjectFile().Path) + " " 
 					+ this.RString("WORKSPACE_DOCUMENTATION", "DEFAULT_REPORT_NAME")+ "."
 					+ mDestinationDialog.DefaultExt;
 
@@ -447,7 +447,7 @@ namespace NationalInstruments.TestStand.WorkspaceDocumentation
 
 		private void mOKButton_Click(object sender, EventArgs e)
 		{
-			if (((IEngine)mEngine).CurrentWorkspaceFile != null)
+			if (mEngine.CurrentWorkspaceFile != null)
 			{
 				if (string.IsNullOrEmpty(mDestinationPath.Text))
 					mDestinationBtn_Click(this, new EventArgs());
@@ -478,7 +478,7 @@ namespace NationalInstruments.TestStand.WorkspaceDocumentation
 						//Launch if present otherwise write pop up message
 						if (mLaunchViewer.Checked)
 						{
-							((IEngine)mEngine).LaunchExternalViewer(mDestinationPath.Text);
+							mEngine.LaunchExternalViewer(mDestinationPath.Text);
 						}
 						else
 						{
@@ -540,7 +540,7 @@ namespace NationalInstruments.TestStand.WorkspaceDocumentation
 		private void mHelpButton_Click(object sender, EventArgs e)
 		{
 			// parameter values are from <tshelpnavigator_command.h>
-			((IEngine)mEngine).DisplayHelpTopic(4310, //tshntMakePropertyReport
+			mEngine.DisplayHelpTopic(4310, //tshntMakePropertyReport
 												"", //URL
 												"", //keyword
 												"", //htmlQueryString
